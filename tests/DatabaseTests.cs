@@ -10,6 +10,9 @@ using System.Linq;
 using Xunit;
 
 namespace CALDARO.Tests {
+    // CALDARO.DeviceProtocol is also a namespace, which would hide the enum here.
+    using DeviceProtocol = CALDARO.Database.Model.DeviceProtocol;
+
     /// <summary>
     /// Jobs 1 to 5. Each test works in a new temporary folder, where "Data Source=caldaro.db"
     /// names a fresh file, and runs caldaro_db.sql there first, as a caller does.

@@ -148,8 +148,6 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                 info.NGStatus2 = this.GetNGStatus2NoLock();
                 info.NGStatus3 = this.GetNGStatus3NoLock();
                 info.NGStatus4 = this.GetNGStatus4NoLock();
-                // Reads register 60, while the single-read path takes register 70 for the same
-                // field.
                 info.DeviceErrorCode = this.GetDeviceErrorCodeNoLock();
             }
             return info;
@@ -614,7 +612,7 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
             {
                 this._modbusClient.Connect();
             }
-            return this._modbusClient.ReadInputRegisters(60, 1)[0];
+            return this._modbusClient.ReadInputRegisters(70, 1)[0];
         }
 
         /// <summary>
