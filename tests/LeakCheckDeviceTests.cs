@@ -102,7 +102,6 @@ namespace CALDARO.Tests
             WaitFor(() => errors.Count >= 2);
             Assert.All(errors, error => Assert.IsType<TimeoutException>(error));
             device.StopBGTask();
-            this._standIn.Start();
 
             // A port that does not exist is reported too, again on every pass.
             ConcurrentQueue<Exception> missing = new ConcurrentQueue<Exception>();
@@ -240,7 +239,8 @@ namespace CALDARO.Tests
             FieldInfo field = typeof(LeakCheckDevice).GetField("_modbusClient", BindingFlags.NonPublic | BindingFlags.Instance);
             ModbusClient client = (ModbusClient)field.GetValue(first);
             Assert.Same(client, field.GetValue(second));
-            Thread.Sleep(100);
+            // Lets a pass that is under way end before the line is closed.
+            Thread.Sleep(300);
             first.Disconnect();
             Assert.False(client.Connected);
             Assert.Equal(7, second.GetDeviceErrorCode());
