@@ -79,6 +79,16 @@ namespace CALDARO.Tests
             return device;
         }
 
+        /// <summary>
+        /// A device on link A whose polling is ended, so that only the test's calls use the line.
+        /// </summary>
+        private LeakCheckDevice NewDeviceWithoutPolling()
+        {
+            LeakCheckDevice device = new LeakCheckDevice(this.PortA, 9600, Parity.None, StopBits.One);
+            device.StopBGTask();
+            return device;
+        }
+
         [Fact]
         public void PollingReportsReadingsAndErrorsAndPausesOnSuspend()
         {
@@ -113,8 +123,7 @@ namespace CALDARO.Tests
         [Fact]
         public void BulkAndPerFieldReadingsAgree()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             LeakCheckInfo bulk = device.ReadLeakCheckInfoByOneTime();
             LeakCheckInfo single = device.ReadLeakCheckInfo();
             foreach (LeakCheckInfo info in new[] { bulk, single })
@@ -133,8 +142,7 @@ namespace CALDARO.Tests
         [Fact]
         public void SingleReadingsDecodeTheirRegisters()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             Assert.Equal(LeakCheckDeviceStatus.LeakChecking, device.GetCurrentStatus());
             Assert.Equal(2.5E-3, device.GetLeakCheckPort1Pressure(), 12);
             Assert.Equal("2.5E-3", device.GetLeakCheckPort1PressureE());
@@ -156,8 +164,7 @@ namespace CALDARO.Tests
         [Fact]
         public void CommandsWriteTheirCoils()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             bool[] coils = this._standIn.Coils;
             device.Start();
             Assert.True(coils[16]);
@@ -173,8 +180,7 @@ namespace CALDARO.Tests
         [Fact]
         public void AlarmSettingsAreReadBack()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             device.SetWarning1BaseValue(15);
             device.SetWarning1ExponentValue(4);
             device.SetWarning2BaseValue(25);
@@ -199,8 +205,7 @@ namespace CALDARO.Tests
         [Fact]
         public void StandardLeakRateIsReadBack()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             device.SetStandardLeakRateBaseValue(32);
             device.SetStandardLeakRateExponentValue(8);
             Assert.Equal((32, 8), (device.GetStandardLeakRateBaseValue(), device.GetStandardLeakRateExponentValue()));
@@ -210,8 +215,7 @@ namespace CALDARO.Tests
         [Fact]
         public void ModesAndUnitsAreReadBack()
         {
-            LeakCheckDevice device = this.NewDevice(this.PortA, new ConcurrentQueue<LeakCheckInfo>(), new ConcurrentQueue<Exception>());
-            device.StopBGTask();
+            LeakCheckDevice device = this.NewDeviceWithoutPolling();
             device.SetLeakCheckMode(LeakCheckMode.SuctionGun);
             device.SetLeakRateUnit(LeakRateUnit.Torr);
             device.SetVacuumDegreeUnit(VacuumDegreeUnit.Atm);
