@@ -172,45 +172,45 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
 
                 // The mantissa comes in tenths and the sign of the exponent is in register 8 (0
                 // means positive); for example 25, 3 and 1 give 2.5E-3.
-                double value1 = Convert.ToDouble(data[6]) / 10;
-                int value2 = data[7];
+                double mantissa = Convert.ToDouble(data[6]) / 10;
+                int exponent = data[7];
                 if (data[8] == 0)
                 {
-                    info.LeakCheckPortPressure = value1 * Math.Pow(10, value2);
+                    info.LeakCheckPortPressure = mantissa * Math.Pow(10, exponent);
                 }
                 else
                 {
-                    info.LeakCheckPortPressure = value1 * Math.Pow(10, value2 * -1);
+                    info.LeakCheckPortPressure = mantissa * Math.Pow(10, exponent * -1);
                 }
 
-                value1 = Convert.ToDouble(data[11]) / 10;
-                value2 = data[12];
+                mantissa = Convert.ToDouble(data[11]) / 10;
+                exponent = data[12];
                 if (data[13] == 0)
                 {
                     // Built as text and parsed again, so the result depends on the current
                     // culture's decimal separator.
-                    info.ExhaustPortPressure = Convert.ToDouble(value1.ToString() + "E+" + value2.ToString());
+                    info.ExhaustPortPressure = Convert.ToDouble(mantissa.ToString() + "E+" + exponent.ToString());
                 }
                 else
                 {
-                    info.ExhaustPortPressure = Convert.ToDouble(value1.ToString() + "E-" + value2.ToString());
+                    info.ExhaustPortPressure = Convert.ToDouble(mantissa.ToString() + "E-" + exponent.ToString());
                 }
 
                 // Here 0 in register 48 means a negative exponent, the opposite of the pressure
                 // flag.
-                bool isLeakRateNegtive = data[48] == 0 ? true : false;
-                double value3 = Convert.ToDouble(data[52]) / 10;
+                bool isLeakRateNegative = data[48] == 0 ? true : false;
+                double tenths = Convert.ToDouble(data[52]) / 10;
                 // The value is register 52 in tenths plus register 50 in hundredths; for example
                 // 12, 34 and exponent 5 give (1.2 + 0.34)E-5, which is 1.54E-5.
-                double value4 = Convert.ToDouble(data[50]) / 100;
-                value2 = data[53];
-                if (isLeakRateNegtive)
+                double hundredths = Convert.ToDouble(data[50]) / 100;
+                exponent = data[53];
+                if (isLeakRateNegative)
                 {
-                    info.LeakRate = Convert.ToDouble((value3 + value4).ToString() + "E-" + value2.ToString());
+                    info.LeakRate = Convert.ToDouble((tenths + hundredths).ToString() + "E-" + exponent.ToString());
                 }
                 else
                 {
-                    info.LeakRate = Convert.ToDouble((value3 + value4).ToString() + "E+" + value2.ToString());
+                    info.LeakRate = Convert.ToDouble((tenths + hundredths).ToString() + "E+" + exponent.ToString());
                 }
                 info.NGStatus1 = (LeakCheckNGStatus)data[61];
                 info.NGStatus2 = (LeakCheckNGStatus)data[62];
@@ -219,9 +219,9 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                 info.DeviceErrorCode = data[70];
                 //检漏率峰值
                 data = this._modbusClient.ReadInputRegisters(231, 6);
-                value1 = Convert.ToDouble(data[0]) / 10;
-                value2 = data[1];
-                info.LeakRatePeakValue = value1 * Math.Pow(10, value2 * -1);
+                mantissa = Convert.ToDouble(data[0]) / 10;
+                exponent = data[1];
+                info.LeakRatePeakValue = mantissa * Math.Pow(10, exponent * -1);
                 //流路错误代码
                 data = this._modbusClient.ReadInputRegisters(174, 1);
                 info.FlowPathErrorCode = data[0];
@@ -278,17 +278,17 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                 this._modbusClient.Connect();
             }
             int[] data = this._modbusClient.ReadInputRegisters(6, 3);
-            double value1 = Convert.ToDouble(data[0]) / 10;
-            int value2 = data[1];
+            double mantissa = Convert.ToDouble(data[0]) / 10;
+            int exponent = data[1];
             // 0 in the third register means a positive exponent; for example 15, 2 and 0 give 1.5
             // × 10² = 150.
             if (data[2] == 0)
             {
-                result = value1 * Math.Pow(10, value2);
+                result = mantissa * Math.Pow(10, exponent);
             }
             else
             {
-                result = value1 * Math.Pow(10, value2 * -1);
+                result = mantissa * Math.Pow(10, exponent * -1);
             }
             return result;
         }
@@ -307,15 +307,15 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(6, 3);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[1];
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[1];
                 if (data[2] == 0)
                 {
-                    result = value1.ToString() +  "E+" + value2.ToString();
+                    result = mantissa.ToString() +  "E+" + exponent.ToString();
                 }
                 else
                 {
-                    result = value1.ToString() +  "E-" + value2.ToString();
+                    result = mantissa.ToString() +  "E-" + exponent.ToString();
                 }
             }
             return result;
@@ -336,15 +336,15 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                 // Port 2 keeps the sign flag and the exponent in the opposite order to port 1: the
                 // sign is at 55 and the exponent at 56.
                 int[] data = this._modbusClient.ReadInputRegisters(54, 3);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[2];
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[2];
                 if (data[1] == 0)
                 {
-                    result = value1 * Math.Pow(10, value2);
+                    result = mantissa * Math.Pow(10, exponent);
                 }
                 else
                 {
-                    result = value1 * Math.Pow(10, value2 * -1);
+                    result = mantissa * Math.Pow(10, exponent * -1);
                 }
             }
             return result;
@@ -363,15 +363,15 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(54, 3);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[2];
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[2];
                 if (data[1] == 0)
                 {
-                    result = value1.ToString()  + "E+" + value2.ToString();
+                    result = mantissa.ToString()  + "E+" + exponent.ToString();
                 }
                 else
                 {
-                    result = value1.ToString()  + "E-" + value2.ToString();
+                    result = mantissa.ToString()  + "E-" + exponent.ToString();
                 }
             }
             return result;
@@ -399,15 +399,15 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                 this._modbusClient.Connect();
             }
             int[] data = this._modbusClient.ReadInputRegisters(11, 3);
-            double value1 = Convert.ToDouble(data[0]) / 10;
-            int value2 = data[1];
+            double mantissa = Convert.ToDouble(data[0]) / 10;
+            int exponent = data[1];
             if (data[2] == 0)
             {
-                result = value1 * Math.Pow(10, value2);
+                result = mantissa * Math.Pow(10, exponent);
             }
             else
             {
-                result = value1 * Math.Pow(10, value2 * -1);
+                result = mantissa * Math.Pow(10, exponent * -1);
             }
             return result;
         }
@@ -422,16 +422,16 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(11, 3);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[1];
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[1];
                 //排气口压力
                 if (data[2] == 0)
                 {
-                    result = value1.ToString() + "E+" + value2.ToString();
+                    result = mantissa.ToString() + "E+" + exponent.ToString();
                 }
                 else
                 {
-                    result = value1.ToString() + "E-" + value2.ToString();
+                    result = mantissa.ToString() + "E-" + exponent.ToString();
                 }
             }
             return result;
@@ -460,18 +460,18 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
             int[] data = this._modbusClient.ReadInputRegisters(48, 6);
             // The exponent sign is set by register 48 (0 means negative); the hundredths sit at
             // 50, the tenths at 52 and the exponent at 53.
-            bool isNegtive = data[0] == 0 ? true : false;
-            double value1 = Convert.ToDouble(data[4]) / 10;
-            double value2 = Convert.ToDouble(data[2]) / 100;
-            int value3 = data[5];
+            bool isNegative = data[0] == 0 ? true : false;
+            double tenths = Convert.ToDouble(data[4]) / 10;
+            double hundredths = Convert.ToDouble(data[2]) / 100;
+            int exponent = data[5];
             //double数字指科学计数法小数点前为1位，如123 -> 1.23E+2, 3 -> 3E+0, 0 -> 0E+0
-            if (isNegtive)
+            if (isNegative)
             {
-                result = (value1 + value2) * Math.Pow(10, value3 * -1);
+                result = (tenths + hundredths) * Math.Pow(10, exponent * -1);
             }
             else
             {
-                result = (value1 + value2) * Math.Pow(10, value3);
+                result = (tenths + hundredths) * Math.Pow(10, exponent);
             }
             return result;
         }
@@ -490,18 +490,18 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(48, 6);
-                bool isNegtive = data[0] == 0 ? true : false;
-                double value1 = Convert.ToDouble(data[4]) / 10;
-                double value2 = Convert.ToDouble(data[2]) / 100;
-                int value3 = data[5];
+                bool isNegative = data[0] == 0 ? true : false;
+                double tenths = Convert.ToDouble(data[4]) / 10;
+                double hundredths = Convert.ToDouble(data[2]) / 100;
+                int exponent = data[5];
                 //double数字指科学计数法小数点前为1位，如123 -> 1.23E+2, 3 -> 3E+0, 0 -> 0E+0
-                if (isNegtive)
+                if (isNegative)
                 {
-                    result = (value1 + value2).ToString()  + "E-" + value3.ToString();
+                    result = (tenths + hundredths).ToString()  + "E-" + exponent.ToString();
                 }
                 else
                 {
-                    result = (value1 + value2).ToString()  + "E+" + value3.ToString();
+                    result = (tenths + hundredths).ToString()  + "E+" + exponent.ToString();
                 }
             }
             return result;
@@ -650,10 +650,10 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(231, 6);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[1];
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[1];
                 // The exponent is always applied as negative, so 20 and 3 give 2.0E-3.
-                result = value1 * Math.Pow(10, value2 * -1);
+                result = mantissa * Math.Pow(10, exponent * -1);
             }
             return result;
         }
@@ -671,9 +671,9 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(231, 6);
-                double value1 = Convert.ToDouble(data[0]) / 10;
-                int value2 = data[1];
-                result = value1.ToString() + "E-" + value2.ToString();
+                double mantissa = Convert.ToDouble(data[0]) / 10;
+                int exponent = data[1];
+                result = mantissa.ToString() + "E-" + exponent.ToString();
             }
             return result;
         }
