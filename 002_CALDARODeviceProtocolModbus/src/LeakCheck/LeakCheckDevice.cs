@@ -198,7 +198,7 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
 
                 // Here 0 in register 48 means a negative exponent, the opposite of the pressure
                 // flag.
-                bool isLeakRateNegative = data[48] == 0 ? true : false;
+                bool isLeakRateNegative = data[48] == 0;
                 double tenths = Convert.ToDouble(data[52]) / 10;
                 // The value is register 52 in tenths plus register 50 in hundredths; for example
                 // 12, 34 and exponent 5 give (1.2 + 0.34)E-5, which is 1.54E-5.
@@ -460,7 +460,7 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
             int[] data = this._modbusClient.ReadInputRegisters(48, 6);
             // The exponent sign is set by register 48 (0 means negative); the hundredths sit at
             // 50, the tenths at 52 and the exponent at 53.
-            bool isNegative = data[0] == 0 ? true : false;
+            bool isNegative = data[0] == 0;
             double tenths = Convert.ToDouble(data[4]) / 10;
             double hundredths = Convert.ToDouble(data[2]) / 100;
             int exponent = data[5];
@@ -490,7 +490,7 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
                     this._modbusClient.Connect();
                 }
                 int[] data = this._modbusClient.ReadInputRegisters(48, 6);
-                bool isNegative = data[0] == 0 ? true : false;
+                bool isNegative = data[0] == 0;
                 double tenths = Convert.ToDouble(data[4]) / 10;
                 double hundredths = Convert.ToDouble(data[2]) / 100;
                 int exponent = data[5];
@@ -601,7 +601,7 @@ namespace CALDARO.DeviceProtocol.Modbus.LeakCheck
             int result = 0;
             lock (this._locker)
             {
-                result = this.GetDeviceErrorCodeNoLock(); ;
+                result = this.GetDeviceErrorCodeNoLock();
             }
             return result;
         }
